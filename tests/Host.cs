@@ -34,6 +34,19 @@ public static class Host
         return Scene.Build();
     }
 
+    /// <summary>A launch, then the entrance tap and the main menu's Play at the given stage, until the first wave stands.</summary>
+    public static Main Match(int stage = 1)
+    {
+        Main main = Launch();
+        BrataRen.ALDATIA.PlayerUtils.GetGame().player.stageLevel = stage;
+        Do("click EntranceImage");
+        if (stage > 1) Do("click playButton");
+        Do("wait 1");
+        return main;
+    }
+
+    public static Entitas.Pool Pool { get { return Entitas.Pools.sharedInstance.game; } }
+
     /// <summary>Runs one of the example's host commands, such as "tap 0 0" or "wait 11".</summary>
     public static void Do(string command)
     {

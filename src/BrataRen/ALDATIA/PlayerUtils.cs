@@ -11,14 +11,18 @@ namespace BrataRen.ALDATIA
             return (GameData)Context.GetInstance().GetData("game_context", "game_data");
         }
 
+        private static PlayerData Player
+        {
+            get { return GetGame().player; }
+        }
+
         public static void UpdateContext()
         {
-            PlayerData player = GetGame().player;
-            ContextManager.Inst.Set("stage", player.stageLevel);
-            ContextManager.Inst.Set("gold", player.gold);
-            ContextManager.Inst.Set("diamonds", player.diamonds);
-            ContextManager.Inst.Set("xp", player.xp);
-            ContextManager.Inst.Set("stars", player.stars);
+            ContextManager.Inst.Set("stage", Player.stageLevel);
+            ContextManager.Inst.Set("gold", Player.gold);
+            ContextManager.Inst.Set("diamonds", Player.diamonds);
+            ContextManager.Inst.Set("xp", Player.xp);
+            ContextManager.Inst.Set("stars", Player.stars);
         }
 
         public static void UpdateHealthContext(int health)
@@ -28,10 +32,9 @@ namespace BrataRen.ALDATIA
 
         public static void CreateWorld()
         {
-            PlayerData player = GetGame().player;
             GetGame().world = new WorldData
             {
-                stage = new StageData { level = player.stageLevel, waveCount = 3, commanderHealth = player.commander.wall.health }
+                stage = new StageData { level = Player.stageLevel, waveCount = 3, commanderHealth = Player.commander.wall.health }
             };
         }
 
@@ -40,9 +43,8 @@ namespace BrataRen.ALDATIA
         /// </summary>
         public static void AdvanceStage()
         {
-            PlayerData player = GetGame().player;
-            player.stars += CalcUtils.CalculateTP(player.stageLevel) * Constants.TOURNAMENT_STAR_MULTIPLIER;
-            player.stageLevel++;
+            Player.stars += CalcUtils.CalculateTP(Player.stageLevel) * Constants.TOURNAMENT_STAR_MULTIPLIER;
+            Player.stageLevel++;
             UpdateContext();
             GameServices.GetTournamentService().UpdatePlayerProfileData();
         }
@@ -62,17 +64,11 @@ namespace BrataRen.ALDATIA
         public static void EarnCurrency(int amount, Currency currency, bool updateContext)
         {
             if (currency == Currency.Soft)
-            {
-                GetGame().player.gold += amount;
-            }
+                Player.gold += amount;
             else
-            {
-                GetGame().player.diamonds += amount;
-            }
+                Player.diamonds += amount;
             if (updateContext)
-            {
                 UpdateContext();
-            }
         }
 
         /// <summary>
@@ -80,36 +76,29 @@ namespace BrataRen.ALDATIA
         /// </summary>
         public static bool SpendCurency(int amount, Currency currency)
         {
-            PlayerData player = GetGame().player;
-            if ((currency == Currency.Soft ? player.gold : player.diamonds) < amount)
-            {
+            if ((currency == Currency.Soft ? Player.gold : Player.diamonds) < amount)
                 return false;
-            }
             EarnCurrency(-amount, currency, true);
             return true;
         }
 
         public static void SetDidIAP(bool value, bool save)
         {
-            GetGame().player.didIAP = value;
+            Player.didIAP = value;
             if (save)
-            {
                 Save();
-            }
         }
 
         public static bool DidIAP()
         {
-            return GetGame().player.didIAP;
+            return Player.didIAP;
         }
 
         public static void SetXPTo(int value, bool updateContext)
         {
-            GetGame().player.xp = value;
+            Player.xp = value;
             if (updateContext)
-            {
                 UpdateContext();
-            }
         }
 
         /// <summary>
@@ -117,41 +106,37 @@ namespace BrataRen.ALDATIA
         /// </summary>
         public static int GetTotalArmyDamage()
         {
-            CommanderData commander = GetGame().player.commander;
-            return GetGame().player.units.Sum(u => u.damage)
+            CommanderData commander = Player.commander;
+            return Player.units.Sum(u => u.damage)
                 + (commander.frontlineHero != null ? commander.frontlineHero.Damage : 0)
                 + (commander.backsideHero != null ? commander.backsideHero.Damage : 0);
         }
 
         public static void RemoveLastChest()
         {
-            var chests = GetGame().player.chests;
-            if (chests.Count > 0)
-            {
-                chests.RemoveAt(chests.Count - 1);
-            }
+            if (Player.chests.Count > 0)
+                Player.chests.RemoveAt(Player.chests.Count - 1);
         }
 
         public static int GetCurrentStage()
         {
-            return GetGame().player.stageLevel;
+            return Player.stageLevel;
         }
 
         public static bool HaveEnoughStarForTournament()
         {
-            return GetGame().player.stars > Constants.TOURNAMENT_STAR_LIMIT;
+            return Player.stars > Constants.TOURNAMENT_STAR_LIMIT;
         }
 
         public static bool CanUnlockMagicWell()
         {
-            PlayerData player = GetGame().player;
-            return player.commander.magicWell.currentTier == (int)MagicWellTierType.None
-                && player.stageLevel > Constants.NUMBER_OF_FIXED_STAGES;
+            return Player.commander.magicWell.currentTier == (int)MagicWellTierType.None
+                && Player.stageLevel > Constants.NUMBER_OF_FIXED_STAGES;
         }
 
         public static void OnboardMagicWell()
         {
-            GetGame().player.commander.magicWell.currentTier = (int)MagicWellTierType.Tier1;
+            Player.commander.magicWell.currentTier = (int)MagicWellTierType.Tier1;
         }
     }
 }
