@@ -149,6 +149,7 @@ public class StoreMenu : Menu
 				PlayerUtils.EarnCurrency (items [i].diamonds, Currency.Hard, true);
 				AnalyticsUtils.SendEconEarnEvent ("iap", 0, Currency.Hard, items [i].diamonds);
 				AnalyticsUtils.SendStoreFunnelEvent ("success", "store_menu", items [i].id);
+				PlayerUtils.SetDidIAP (true, true);
 			}
 		}
 
