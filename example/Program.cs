@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using BrataRen.ALDATIA;
 using BrataRen.DataBinding.Core;
+using BrataRen.Framework.Util;
 using Entitas;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,6 +18,13 @@ public static class Program
     {
         Application.persistentDataPath = Path.GetFullPath(args.Length > 0 ? args[0] : "example-data");
         global::Main main = Scene.Build();
+        // Other players on this week's and last week's boards.
+        var backend = GameServices.GetTournamentService().backend;
+        for (int i = 1; i <= 3; i++)
+        {
+            backend.Post(WeekUtil.Key(), "rival" + i, "Rival " + i, 40 * i, TournamentService.GetBadge(40 * i));
+            backend.Post(WeekUtil.Key(-1), "rival" + i, "Rival " + i, 30 * i, TournamentService.GetBadge(30 * i));
+        }
         Console.WriteLine(Status(main));
         string line;
         while ((line = Console.ReadLine()) != null)

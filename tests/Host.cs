@@ -45,6 +45,11 @@ public static class Host
         return main;
     }
 
+    public static T Get<T>(object owner, string field)
+    {
+        return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+    }
+
     public static Entitas.Pool Pool { get { return Entitas.Pools.sharedInstance.game; } }
 
     /// <summary>Runs one of the example's host commands, such as "tap 0 0" or "wait 11".</summary>

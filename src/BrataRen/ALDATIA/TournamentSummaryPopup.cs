@@ -47,7 +47,7 @@ namespace BrataRen.ALDATIA
 				_badge = GameObject.Instantiate(BadgePrefab);
 				_badge.transform.position = new Vector3(0, 135, _badge.transform.position.z);
 				_badge.transform.SetParent(transform, false);
-				_badge.GetComponent<BadgeViewController>().Init(_player.Rank);
+				_badge.GetComponent<BadgeViewController>().Init(_player.Badge);
 
 				GameServices.GetTournamentService().UpdatePlayerProfileData();
 			}
