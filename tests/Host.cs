@@ -45,6 +45,11 @@ public static class Host
         return main;
     }
 
+    public static void Set(object owner, string field, object value)
+    {
+        owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
+    }
+
     public static T Get<T>(object owner, string field)
     {
         return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
