@@ -55,6 +55,15 @@ public static class Host
         return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
     }
 
+    /// <summary>A player at stage 3 on the main menu.</summary>
+    public static Main Menu()
+    {
+        Main main = Launch();
+        BrataRen.ALDATIA.PlayerUtils.GetGame().player.stageLevel = 3;
+        Do("click EntranceImage");
+        return main;
+    }
+
     public static Entitas.Pool Pool { get { return Entitas.Pools.sharedInstance.game; } }
 
     /// <summary>Runs one of the example's host commands, such as "tap 0 0" or "wait 11".</summary>

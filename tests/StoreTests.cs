@@ -7,15 +7,6 @@ using Xunit;
 
 public class StoreTests
 {
-    /// <summary>A player at stage 3 on the main menu.</summary>
-    static Main Menu()
-    {
-        Main main = Host.Launch();
-        PlayerUtils.GetGame().player.stageLevel = 3;
-        Host.Do("click EntranceImage");
-        return main;
-    }
-
     static StoreMenu Store(Main main) { return (StoreMenu)main.menuManager.menus.Single(m => m.type == MenuType.Store); }
 
     static string[] Funnel { get { return GameServices.GetAnalyticsService().events.Where(e => e.Key == "store_funnel").Select(e => (string)e.Value["step"]).ToArray(); } }
@@ -23,7 +14,7 @@ public class StoreTests
     [Fact]
     public void MainMenuButtonsAndTheBackButton()
     {
-        Main main = Menu();
+        Main main = Host.Menu();
         Host.Do("click storeButton");
         Assert.Equal(MenuType.Store, main.menuManager.activeMenu.type);
         Host.Do("key escape");
@@ -83,7 +74,7 @@ public class StoreTests
     [Fact]
     public void BuyingADiamondPackIsCancelledUnlessPaid()
     {
-        Main main = Menu();
+        Main main = Host.Menu();
         Host.Do("click storeButton");
         Store(main).diamondPackParent.GetChild(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.True(Store(main).TransactionInProgress.gameObject.activeSelf);
@@ -108,7 +99,7 @@ public class StoreTests
     [Fact]
     public void ConvertingDiamondsToGoldNeedsEnoughDiamonds()
     {
-        Menu();
+        Host.Menu();
         PlayerUtils.GetGame().player.diamonds = 15;
         Host.Do("click storeButton");
         Host.Do("click GoldPacks 0");
@@ -123,7 +114,7 @@ public class StoreTests
     [Fact]
     public void RestoreCreditsOwnedProducts()
     {
-        Menu();
+        Host.Menu();
         ((AppStore)GameServices.GetStore()).owned.Add("diamond_pack_2");
         Host.Do("click storeButton");
         Host.Do("frames 1");

@@ -8,11 +8,10 @@ using Xunit;
 
 public class TournamentTests
 {
-    /// <summary>A player at stage 3 with 60 stars on the main menu, two rivals on this week's and last week's boards.</summary>
+    /// <summary>A player at stage 3 with 60 stars opens the tournament; two rivals are on this week's and last week's boards.</summary>
     static TournamentPopup Open()
     {
-        Main main = Host.Launch();
-        PlayerUtils.GetGame().player.stageLevel = 3;
+        Main main = Host.Menu();
         PlayerUtils.GetGame().player.stars = 60;
         var backend = GameServices.GetTournamentService().backend;
         foreach (var week in new[] { 0, -1 })
@@ -21,7 +20,6 @@ public class TournamentTests
             backend.Post(WeekUtil.Key(week), "b", "Bob", 10, 0);
         }
         GameServices.GetTournamentService().UpdatePlayerProfileData();
-        Host.Do("click EntranceImage");
         Host.Do("click tournamentButton");
         return (TournamentPopup)main.menuManager.activeMenu;
     }
