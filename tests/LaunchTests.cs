@@ -19,9 +19,15 @@ public class LaunchTests
         Assert.Equal(0, ((BrataRen.ALDATIA.GoldComponent)Pools.sharedInstance.meta.GetEntities(Matcher.AllOf(MetaComponentIds.Gold))[0]
             .GetComponent(MetaComponentIds.Gold)).value);
         Assert.Equal(new[] { "banner_position:BottomCenter", "hide_banner" }, GameServices.GetAdManager().requests);
+        Host.Do("key escape");
         Host.Do("frames 3");
         Assert.Null(main.menuManager.activeMenu);
         Assert.Null(GameObject.Find("Game"));
+
+        PlayerUtils.GetGame().player.stageLevel = 3;
+        Host.Do("click EntranceImage");
+        Host.Do("frames 3");
+        Assert.Equal(MenuType.Main, main.menuManager.activeMenu.type);
     }
 
     [Fact]

@@ -56,8 +56,12 @@ public class MatchTests
     {
         Host.Match();
         Host.Do("tap 0 0");
+        Host.Do("frames 1");
+        var body = Host.Pool.GetEntities(GameMatcher.Unit)[0].view.controller.gameObject.GetComponent<Rigidbody2D>();
+        float launch = body.velocity.y;
         Host.Do("wait 5.1");
         Assert.True(Host.Pool.enableFastForward);
+        Assert.Equal(launch * Constants.AUTOMATIC_FASTFORWARD_VELOCITY_MULTIPLIER, body.velocity.y, 3);
         Host.Do("wait 5");
         Assert.Equal(3, Host.Pool.GetGroup(GameMatcher.Unit).count);
         Host.Do("wait 0.3");
@@ -137,7 +141,14 @@ public class MatchTests
     {
         Main main = Host.Match();
         PlayerUtils.GetGame().player.xp = 50;
-        PlayerUtils.GetGame().world.stage.isChestDropped = true;
+        Host.Do("tap 0 0");
+        Host.Do("wait 10.5");
+        Host.Do("tap 0 0");
+        Host.Do("frames 1");
+        Host.Pool.GetEntities(GameMatcher.Unit)[0].view.controller.gameObject.SendMessage("OnCollisionEnter2D",
+            new Collision2D(Enemies.Single(e => e.enemy.data.prefab == "ChestEnemy").view.controller.gameObject));
+        Host.Do("frames 1");
+        Assert.True(StageUtils.IsChestDropped());
         Lose(main);
         Assert.Equal(MenuType.TryAgain, main.menuManager.activeMenu.type);
         Assert.Equal(0, PlayerUtils.GetGame().player.xp);
@@ -178,6 +189,7 @@ public class MatchTests
         main.BackToTheMenu();
         Host.Do("wait 0.5");
         Assert.Equal(MenuType.Main, main.menuManager.activeMenu.type);
+        Assert.Equal(-12f, GameObject.Find("Mage").transform.position.y);
         Assert.Null(GameObject.Find("Game"));
         Assert.Null(PlayerUtils.GetGame().world);
     }

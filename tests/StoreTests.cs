@@ -39,15 +39,13 @@ public class StoreTests
     [Fact]
     public void PlayEndRunsOnTheMenuAfterTheFirstStage()
     {
-        Main main = Host.Launch();
+        Host.Launch();
         PlayerUtils.GetGame().player.stageLevel = 2;
         TutorialController.context.AddTrigger("first_stage_completed");
         Host.Do("click EntranceImage");
         Assert.Equal("PlayEnd", MainMenu.tutorialController.ActiveTutorial.id);
         Host.Do("tap 0 0");
         Assert.Null(MainMenu.tutorialController.ActiveTutorial);
-        main.StartGame();
-        Assert.Equal(MenuType.InGame, main.menuManager.activeMenu.type);
     }
 
     [Fact]

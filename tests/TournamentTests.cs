@@ -92,7 +92,7 @@ public class TournamentTests
         var player = PlayerUtils.GetGame().player;
         GameServices.GetTournamentService().backend.Post(WeekUtil.Key(-1), player.id, "Player", 60, 1);
         GameServices.GetTournamentService().backend.Post(WeekUtil.Key(-1), "a", "Ann", 100, 1);
-        Host.Do("frames 3");
+        Host.Do("frames 4");
         Host.Do("click EntranceImage");
         var summary = (TournamentSummaryPopup)main.menuManager.activeMenu;
         Assert.Equal(MenuType.TournamentSummary, summary.type);
@@ -106,6 +106,29 @@ public class TournamentTests
         Assert.True(GameServices.GetAudioService().musicPlaying);
         main.menuManager.PresentMenu(MenuType.Main);
         Assert.Equal(MenuType.Main, main.menuManager.activeMenu.type);
+    }
+
+    /// <summary>A launch on the saved game, with 51 players above the player on last week's board.</summary>
+    static Main Relaunch()
+    {
+        Main main = Host.Launch(Application.persistentDataPath);
+        var backend = GameServices.GetTournamentService().backend;
+        for (int i = 0; i < 51; i++) backend.Post(WeekUtil.Key(-1), "r" + i, "R", 100, 1);
+        backend.Post(WeekUtil.Key(-1), PlayerUtils.GetGame().player.id, "Player", 60, 1);
+        Host.Do("frames 5");
+        return main;
+    }
+
+    [Fact]
+    public void ReturningPlayerBelowLastWeeksTopSeesTheSummaryOnceTheBoardsLoad()
+    {
+        Host.Match(3);
+        Main.GetInstance().BackToTheMenu();
+        Host.Do("frames 1");
+        var summary = (TournamentSummaryPopup)Relaunch().menuManager.activeMenu;
+        Assert.Equal("52", Host.Get<TextMeshProUGUI>(summary, "_rank").text);
+        Assert.False(Host.Get<GameObject>(summary, "_light").activeSelf);
+        Assert.Equal(MenuType.Main, Relaunch().menuManager.activeMenu.type);
     }
 
     [Fact]

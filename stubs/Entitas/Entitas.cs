@@ -134,17 +134,14 @@ public class Matcher : IMatcher
     public bool Matches(Entity entity) { return indices.All(entity.HasComponent); }
 }
 
-public enum GroupEventType { OnEntityAdded }
-
 public struct TriggerOnEvent
 {
     public IMatcher trigger;
-    public GroupEventType eventType;
 }
 
 public static class MatcherExtension
 {
-    public static TriggerOnEvent OnEntityAdded(this IMatcher matcher) { return new TriggerOnEvent { trigger = matcher, eventType = GroupEventType.OnEntityAdded }; }
+    public static TriggerOnEvent OnEntityAdded(this IMatcher matcher) { return new TriggerOnEvent { trigger = matcher }; }
 }
 
 public interface ISystem { }
@@ -209,8 +206,7 @@ public class Systems : IInitializeSystem, IExecuteSystem, ITearDownSystem
 
 public class Feature : Systems
 {
-    public readonly string name;
-    public Feature(string name) { this.name = name; }
+    public Feature(string name) { }
 }
 
 public partial class Pools
@@ -223,7 +219,6 @@ public partial class Pools
 public class EntityLink : MonoBehaviour
 {
     public Entity entity;
-    public Pool pool;
 }
 
 public static class GameObjectExtension
@@ -232,7 +227,6 @@ public static class GameObjectExtension
     {
         var link = gameObject.GetComponent<EntityLink>() ?? gameObject.AddComponent<EntityLink>();
         link.entity = entity;
-        link.pool = pool;
         return link;
     }
 }

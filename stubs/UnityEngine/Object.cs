@@ -100,7 +100,6 @@ public class GameObject : Object
         bool was = activeInHierarchy;
         active = value;
         if (activeInHierarchy && !was) Activate();
-        else if (was && !activeInHierarchy) foreach (var b in Behaviours()) SceneManager.Send(b, "OnDisable");
     }
 
     /// <summary>Awake (once) and OnEnable for every behaviour below this object that is now active, as Unity does.</summary>

@@ -35,12 +35,11 @@ namespace BrataRen.ALDATIA
                     new TutorialData { id = "LightningStrikeIntroduction2", type = "game", trigger = "powerup2_tutorial_started" }
                 },
                 units = new List<UnitData>(),
-                heroes = new List<HeroUnitData>(),
                 chests = new List<int>()
             };
             for (int i = 0; i < 3; i++)
             {
-                player.units.Add(new UnitData { id = "Unit", type = UnitType.Frontline, damage = 1, speed = 1, prefab = "Unit" });
+                player.units.Add(new UnitData { type = UnitType.Frontline, damage = 1, speed = 1, prefab = "Unit" });
             }
             return new GameData { player = player };
         }
@@ -79,7 +78,7 @@ namespace BrataRen.ALDATIA
 
     public static class HeroUnitUtils
     {
-        private static readonly string[] heroes = { "PoisonIvy", "Hotshot", "Juggernaut", "Stormcaller", "Ninja", "Kamikaze" };
+        private static readonly string[] heroes = { "PoisonIvy" };
 
         /// <summary>
         /// The first hero joins the player at level 1 as the frontline hero.
@@ -87,7 +86,6 @@ namespace BrataRen.ALDATIA
         public static void OnboardHeroUnits()
         {
             var hero = new HeroUnitData { id = heroes[0], level = 1, prefab = heroes[0], Damage = 2 };
-            PlayerUtils.GetGame().player.heroes.Add(hero);
             PlayerUtils.GetGame().player.commander.frontlineHero = hero;
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,12 +27,14 @@ namespace BrataRen.ALDATIA
 
     public enum MagicWellTierType { None, Tier1, Tier2, Tier3, Tier4, Tier5 }
 
+    [Serializable]
     public class GameData
     {
         public PlayerData player;
         public WorldData world;
     }
 
+    [Serializable]
     public class PlayerData
     {
         public string id;
@@ -45,13 +48,13 @@ namespace BrataRen.ALDATIA
         public CommanderData commander;
         public List<TutorialData> tutorials;
         public List<UnitData> units;
-        public List<HeroUnitData> heroes;
         /// <summary>
         /// The gold that each gained chest holds, oldest first.
         /// </summary>
         public List<int> chests;
     }
 
+    [Serializable]
     public class CommanderData
     {
         public WallData wall;
@@ -61,11 +64,13 @@ namespace BrataRen.ALDATIA
         public HeroUnitData backsideHero;
     }
 
+    [Serializable]
     public class WallData
     {
         public int health;
     }
 
+    [Serializable]
     public class MagicWellData
     {
         public int currentTier;
@@ -92,6 +97,7 @@ namespace BrataRen.ALDATIA
         public List<string> heroesUsed = new List<string>();
     }
 
+    [Serializable]
     public class TutorialData
     {
         public string id;
@@ -100,15 +106,16 @@ namespace BrataRen.ALDATIA
         public bool isCompleted;
     }
 
+    [Serializable]
     public class UnitData
     {
-        public string id;
         public UnitType type;
         public int damage;
         public float speed;
         public string prefab;
     }
 
+    [Serializable]
     public class HeroUnitData
     {
         public string id;

@@ -22,6 +22,8 @@ namespace BrataRen.ALDATIA
             playButton.onClick.AddListener(OnPlayClicked);
             storeButton.onClick.AddListener(delegate { Open(MenuType.Store, "store"); });
             tournamentButton.onClick.AddListener(delegate { Open(MenuType.Tournament, "tournament"); });
+            // A returning player's menu appears before the boards have loaded: look again once they have.
+            GameEvents.OnLeaderboardLoaded += delegate { if (_menuManager != null && _menuManager.activeMenu == this) OnMenuWillAppear(); };
         }
 
         private void Update()

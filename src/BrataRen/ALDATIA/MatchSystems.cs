@@ -265,6 +265,9 @@ namespace BrataRen.ALDATIA
         }
     }
 
+    /// <summary>
+    /// Once an attack has lasted the start time, fast forward turns on and speeds up the units' bodies.
+    /// </summary>
     public class AutomaticFastForwardSystem : PoolSystem, IExecuteSystem
     {
         private float attackTime;
@@ -272,8 +275,11 @@ namespace BrataRen.ALDATIA
         public void Execute()
         {
             attackTime = pool.gameStatus.value == GameStatus.PLAYER_ATTACKING ? attackTime + Time.deltaTime : 0;
-            if (attackTime >= Constants.AUTOMATIC_FASTFORWARD_START_TIME)
-                pool.enableFastForward = true;
+            if (attackTime < Constants.AUTOMATIC_FASTFORWARD_START_TIME || pool.enableFastForward)
+                return;
+            pool.enableFastForward = true;
+            foreach (Entity unit in pool.GetEntities(GameMatcher.Unit).Concat(pool.GetEntities(GameMatcher.HeroUnit)).Where(u => u.hasView))
+                unit.view.controller.gameObject.GetComponent<Rigidbody2D>().velocity *= Constants.AUTOMATIC_FASTFORWARD_VELOCITY_MULTIPLIER;
         }
     }
 

@@ -76,6 +76,7 @@ namespace BrataRen.ALDATIA
         private TournamentUserData[] board = new TournamentUserData[0];
         private TournamentUserData[] lastWeekBoard = new TournamentUserData[0];
         private TournamentUserData[] rankBoard = new TournamentUserData[0];
+        private TournamentUserData playerLastWeek;
 
         public TournamentService(GameBackend backend)
         {
@@ -107,8 +108,8 @@ namespace BrataRen.ALDATIA
         }
 
         /// <summary>
-        /// Raises OnLeaderboardLoading, then OnLeaderboardLoaded once the backend has answered all three
-        /// boards, or OnLeaderboardFailed when it refuses.
+        /// Raises OnLeaderboardLoading, then OnLeaderboardLoaded once the backend has answered the three
+        /// boards and the player's last-week row, or OnLeaderboardFailed when it refuses.
         /// </summary>
         public void RefreshLeaderBoards()
         {
@@ -119,14 +120,16 @@ namespace BrataRen.ALDATIA
             Action failed = () => { if (GameEvents.OnLeaderboardFailed != null) GameEvents.OnLeaderboardFailed(); };
             backend.GetRows(WeekUtil.Key(), Constants.TOURNAMENT_TOP_RANK_COUNT, top =>
                 backend.GetRows(WeekUtil.Key(-1), Constants.TOURNAMENT_TOP_RANK_COUNT, lastWeek =>
-                    backend.GetRowsAround(WeekUtil.Key(), Player.id, 3, around =>
-                    {
-                        board = ToUserData(top);
-                        lastWeekBoard = ToUserData(lastWeek);
-                        rankBoard = ToUserData(around);
-                        if (GameEvents.OnLeaderboardLoaded != null)
-                            GameEvents.OnLeaderboardLoaded();
-                    }, failed), failed), failed);
+                    backend.GetRowsAround(WeekUtil.Key(-1), Player.id, 0, mine =>
+                        backend.GetRowsAround(WeekUtil.Key(), Player.id, 3, around =>
+                        {
+                            board = ToUserData(top);
+                            lastWeekBoard = ToUserData(lastWeek);
+                            playerLastWeek = ToUserData(mine).FirstOrDefault();
+                            rankBoard = ToUserData(around);
+                            if (GameEvents.OnLeaderboardLoaded != null)
+                                GameEvents.OnLeaderboardLoaded();
+                        }, failed), failed), failed), failed);
         }
 
         private TournamentUserData[] ToUserData(LeaderboardRow[] rows)
@@ -158,7 +161,7 @@ namespace BrataRen.ALDATIA
 
         public int GetRankLeaderBoardRank() { return PositionIn(rankBoard); }
 
-        public TournamentUserData GetPlayerLastWeek() { return lastWeekBoard.FirstOrDefault(row => row.IsItMe); }
+        public TournamentUserData GetPlayerLastWeek() { return playerLastWeek; }
 
         /// <summary>
         /// The player's 1-based position within a board, 0 when the player is not on it.

@@ -126,17 +126,18 @@ namespace BrataRen.ALDATIA
 
     /// <summary>
     /// In INIT a tap aims the attack from the commander toward the pointer and starts it. The scene's
-    /// mage stands at the commander's position during the match.
+    /// mage stands at the commander's position during the match; its menu place is recorded once,
+    /// as a retried match starts with the mage still at the commander's position.
     /// </summary>
     public class InputController : MonoBehaviour
     {
         private GameObject mage;
-        private Vector3 menuPosition;
+        private static Vector3? menuPosition;
 
         private void Start()
         {
             mage = GameObject.Find("Mage");
-            menuPosition = mage.transform.position;
+            menuPosition = menuPosition ?? mage.transform.position;
             mage.transform.position = GameUtils.game.player.commander.position;
         }
 
@@ -156,7 +157,7 @@ namespace BrataRen.ALDATIA
 
         public void MoveMageBack()
         {
-            mage.transform.position = menuPosition;
+            mage.transform.position = menuPosition.Value;
         }
     }
 }

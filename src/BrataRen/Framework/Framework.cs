@@ -102,7 +102,17 @@ namespace BrataRen.Framework.Services.Database
     /// </summary>
     public class DataStore : IWDataStore, IProvider
     {
-        private Dictionary<string, string> values = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> values = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The pairs as the file holds them: JsonUtility writes no dictionary.
+        /// </summary>
+        [Serializable]
+        public class Pairs
+        {
+            public List<string> keys;
+            public List<string> values;
+        }
 
         private string FilePath
         {
@@ -113,7 +123,11 @@ namespace BrataRen.Framework.Services.Database
         {
             if (File.Exists(FilePath))
             {
-                values = JsonUtility.FromJson<Dictionary<string, string>>(File.ReadAllText(FilePath));
+                Pairs pairs = JsonUtility.FromJson<Pairs>(File.ReadAllText(FilePath));
+                for (int i = 0; i < pairs.keys.Count; i++)
+                {
+                    values[pairs.keys[i]] = pairs.values[i];
+                }
             }
         }
 
@@ -153,7 +167,7 @@ namespace BrataRen.Framework.Services.Database
         public void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(FilePath, JsonUtility.ToJson(values));
+            File.WriteAllText(FilePath, JsonUtility.ToJson(new Pairs { keys = new List<string>(values.Keys), values = new List<string>(values.Values) }));
         }
     }
 }
