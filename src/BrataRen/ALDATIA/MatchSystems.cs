@@ -29,6 +29,14 @@ namespace BrataRen.ALDATIA
             }
             pool.DestroyEntity(entity);
         }
+
+        /// <summary>
+        /// The launched line: its units and heroes.
+        /// </summary>
+        protected Entity[] Units()
+        {
+            return pool.GetEntities(GameMatcher.Unit).Concat(pool.GetEntities(GameMatcher.HeroUnit)).ToArray();
+        }
     }
 
     /// <summary>
@@ -255,7 +263,7 @@ namespace BrataRen.ALDATIA
         public void Execute()
         {
             attackTime = pool.gameStatus.value == GameStatus.PLAYER_ATTACKING ? attackTime + Time.deltaTime : 0;
-            Entity[] units = pool.GetEntities(GameMatcher.Unit).Concat(pool.GetEntities(GameMatcher.HeroUnit)).ToArray();
+            Entity[] units = Units();
             if (attackTime > Constants.CANCEL_ANIM_TIME_BASEDURATION + Constants.CANCEL_ANIM_TIME_BYUNIT * units.Length)
             {
                 foreach (Entity unit in units)
@@ -278,7 +286,7 @@ namespace BrataRen.ALDATIA
             if (attackTime < Constants.AUTOMATIC_FASTFORWARD_START_TIME || pool.enableFastForward)
                 return;
             pool.enableFastForward = true;
-            foreach (Entity unit in pool.GetEntities(GameMatcher.Unit).Concat(pool.GetEntities(GameMatcher.HeroUnit)).Where(u => u.hasView))
+            foreach (Entity unit in Units().Where(u => u.hasView))
                 unit.view.controller.gameObject.GetComponent<Rigidbody2D>().velocity *= Constants.AUTOMATIC_FASTFORWARD_VELOCITY_MULTIPLIER;
         }
     }
