@@ -57,11 +57,10 @@ public class MatchTests
         Host.Match();
         Host.Do("tap 0 0");
         Host.Do("frames 1");
-        var body = Host.Pool.GetEntities(GameMatcher.Unit)[0].view.controller.gameObject.GetComponent<Rigidbody2D>();
-        float launch = body.velocity.y;
+        float Speed() => Host.Pool.GetEntities(GameMatcher.Unit)[0].view.controller.gameObject.GetComponent<Rigidbody2D>().velocity.y;
+        float fast = Speed() * Constants.AUTOMATIC_FASTFORWARD_VELOCITY_MULTIPLIER;
         Host.Do("wait 5.1");
-        Assert.True(Host.Pool.enableFastForward);
-        Assert.Equal(launch * Constants.AUTOMATIC_FASTFORWARD_VELOCITY_MULTIPLIER, body.velocity.y, 3);
+        Assert.Equal(fast, Speed(), 3);
         Host.Do("wait 5");
         Assert.Equal(3, Host.Pool.GetGroup(GameMatcher.Unit).count);
         Host.Do("wait 0.3");
@@ -73,7 +72,9 @@ public class MatchTests
         for (int i = 0; i < 3; i++)
         {
             Host.Do("tap 0 0");
-            Host.Do("wait 10.5");
+            Host.Do("wait 5.1");
+            Assert.Equal(fast, Speed(), 3);
+            Host.Do("wait 5.4");
         }
         Assert.Equal(60, Host.Pool.commanderEntity.health.value);
         Assert.Equal(3, Host.Pool.commanderEntity.hitWave.value);

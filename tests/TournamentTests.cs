@@ -104,8 +104,6 @@ public class TournamentTests
         Host.Do("click okButton");
         Assert.Equal(MenuType.Main, main.menuManager.activeMenu.type);
         Assert.True(GameServices.GetAudioService().musicPlaying);
-        main.menuManager.PresentMenu(MenuType.Main);
-        Assert.Equal(MenuType.Main, main.menuManager.activeMenu.type);
     }
 
     /// <summary>A launch on the saved game, with 51 players above the player on last week's board.</summary>

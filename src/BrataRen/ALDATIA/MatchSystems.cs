@@ -274,7 +274,7 @@ namespace BrataRen.ALDATIA
     }
 
     /// <summary>
-    /// Once an attack has lasted the start time, fast forward turns on and speeds up the units' bodies.
+    /// When an attack's time passes the start time, fast forward turns on and speeds up its units' bodies once.
     /// </summary>
     public class AutomaticFastForwardSystem : PoolSystem, IExecuteSystem
     {
@@ -282,8 +282,9 @@ namespace BrataRen.ALDATIA
 
         public void Execute()
         {
+            float before = attackTime;
             attackTime = pool.gameStatus.value == GameStatus.PLAYER_ATTACKING ? attackTime + Time.deltaTime : 0;
-            if (attackTime < Constants.AUTOMATIC_FASTFORWARD_START_TIME || pool.enableFastForward)
+            if (attackTime < Constants.AUTOMATIC_FASTFORWARD_START_TIME || before >= Constants.AUTOMATIC_FASTFORWARD_START_TIME)
                 return;
             pool.enableFastForward = true;
             foreach (Entity unit in Units().Where(u => u.hasView))

@@ -50,6 +50,12 @@ namespace BrataRen.ALDATIA
     {
         public static bool didFirstUnitComeBack;
 
+        public override void Reset()
+        {
+            base.Reset();
+            GetComponent<Rigidbody2D>().velocity = Vector3.zero;
+        }
+
         /// <summary>
         /// A hit on a living enemy's view becomes an Attack on this unit's entity.
         /// </summary>
