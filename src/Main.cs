@@ -202,7 +202,7 @@ public class Main : MonoBehaviour
                     return;
                 }
             }
-            menuManager.activeMenu.OnBackButtonClicked();
+            menuManager.activeMenu?.OnBackButtonClicked();
         }
     }
 
@@ -435,6 +435,7 @@ public class Main : MonoBehaviour
         if(pause)
         {
             GameServices.GetChestService().KillCoroutine();
+            PlayerUtils.Save();
         }
         else
         {

@@ -19,7 +19,10 @@ public class LaunchTests
         Assert.Equal(0, ((BrataRen.ALDATIA.GoldComponent)Pools.sharedInstance.meta.GetEntities(Matcher.AllOf(MetaComponentIds.Gold))[0]
             .GetComponent(MetaComponentIds.Gold)).value);
         Assert.Equal(new[] { "banner_position:BottomCenter", "hide_banner" }, GameServices.GetAdManager().requests);
+        var log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
         Host.Do("key escape");
+        Assert.Empty(log.ToString());
         Host.Do("frames 3");
         Assert.Null(main.menuManager.activeMenu);
         Assert.Null(GameObject.Find("Game"));

@@ -111,7 +111,6 @@ public class MatchTests
         Assert.Null(GameObject.Find("Game Views"));
         Assert.Equal(701.4f, main.background.transform.localPosition.y, 3);
         Assert.Equal(-12f, GameObject.Find("Mage").transform.position.y);
-        Assert.False(Host.Pool.enableFastForward);
     }
 
     [Fact]

@@ -31,6 +31,7 @@ public class ServiceTests
         db.SetInt(Constants.CHEST_UNLOCK_START_KEY, TimeUtils.Now() - Constants.CHEST_DURATION + 5);
         GameServices.GetChestService().CheckChestState();
         Host.Do("pause");
+        Assert.Contains("[60]", db.GetString(Constants.SAVE_GAME_KEY, ""));
         db.SetInt(Constants.CHEST_UNLOCK_START_KEY, TimeUtils.Now() - Constants.CHEST_DURATION);
         Host.Do("wait 6");
         Assert.Equal(false, ContextManager.Inst.Get("chest_status"));

@@ -8,7 +8,6 @@ public class AudioDevice : IAudio, IProvider
 {
     public readonly List<string> effects = new List<string>();
     public readonly List<string> loops = new List<string>();
-    public Music music;
     public bool musicPlaying, loopsPaused;
 
     public void Awake() { }
@@ -23,7 +22,7 @@ public class AudioDevice : IAudio, IProvider
         if (loop) loops.Add(name);
     }
 
-    public void SetMusic(Music value) { music = value; }
+    public void SetMusic(Music value) { }
     public void PlayMusic() { musicPlaying = true; }
     public void PlayMusic(float fade) { musicPlaying = true; }
     public void PauseMusic() { musicPlaying = false; }
