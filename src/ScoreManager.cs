@@ -38,7 +38,7 @@ public class ScoreManager:IProvider
     public void SetHighScore(int newHighScore)
     {
         highscore = newHighScore;
-        ((IWDataStore)GameServices.GetDB()).SetInt(HIGHSCORE_KEY, newHighScore, true);
+        GameServices.GetDB().SetInt(HIGHSCORE_KEY, newHighScore, true);
     }
 
     public void ControlHighScore(int score)

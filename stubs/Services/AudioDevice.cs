@@ -4,7 +4,7 @@ using BrataRen.ALDATIA;
 
 namespace BrataRen.Framework.Services.AudioService;
 
-public class AudioDevice : IAudio, IProvider
+public class AudioDevice : IProvider
 {
     public readonly List<string> effects = new List<string>();
     public readonly List<string> loops = new List<string>();

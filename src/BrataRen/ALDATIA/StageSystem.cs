@@ -27,11 +27,9 @@ namespace BrataRen.ALDATIA
         {
             GameData gameData = (GameData)Context.GetInstance().GetData("game_context", "game_data");
 
-            var comdanderDead = pool.commanderEntity.isDead;
-
             // The loss branch is checked first, so a dead commander on the last wave counts as a
             // loss, not a win.
-            if (comdanderDead && !isRewarded) // player is dead
+            if (pool.commanderEntity.isDead && !isRewarded) // player is dead
             {
                 // Adds the reward of enemies still alive before the chest is paid out, so the
                 // order of these two calls matters.
@@ -65,7 +63,7 @@ namespace BrataRen.ALDATIA
                 
                 isRewarded = true;
 
-                ((IAudio)GameServices.GetAudioService()).PlayEffect("levellost", 1f, 1f, false);
+                GameServices.GetAudioService().PlayEffect("levellost", 1f, 1f, false);
 
                 pool.enableFastForward = false;
                 pool.ReplaceGameStatus(GameStatus.STAGE_ENDED);

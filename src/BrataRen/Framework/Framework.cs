@@ -92,15 +92,10 @@ namespace BrataRen.Framework.Services
 
 namespace BrataRen.Framework.Services.Database
 {
-    public interface IWDataStore
-    {
-        void SetInt(string key, int value, bool save);
-    }
-
     /// <summary>
     /// Keyed values kept in a JSON file under Application.persistentDataPath.
     /// </summary>
-    public class DataStore : IWDataStore, IProvider
+    public class DataStore : IProvider
     {
         private readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
@@ -198,14 +193,6 @@ namespace BrataRen.Framework.Services.StoreSystem
         void RestorePurchases(Action<bool, Product[]> onComplete);
         Product? GetProductWithID(string id);
         void PurchaseProductWithID(string id, Func<Product, bool> onSuccess, Action<StoreError> onFail);
-    }
-}
-
-namespace BrataRen.Framework.Services.AudioService
-{
-    public interface IAudio
-    {
-        void PlayEffect(string name, float volume, float pitch, bool loop);
     }
 }
 
