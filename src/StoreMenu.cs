@@ -56,7 +56,7 @@ public class StoreMenu : Menu
 		}
 	}
 
-	void OnRestorePurchases(bool isSuccesful, Product[] products){
+	void OnRestorePurchases(bool isSuccessful, Product[] products){
 		int i, j;
 
 		for (i = 0; i < products.Length; i++) {
@@ -64,7 +64,7 @@ public class StoreMenu : Menu
 				if (products [i].id == items [j].id) {
 					GameServices.GetAudioService ().PlayEffect ("purchasesuccessful");
 
-					BrataRen.ALDATIA.PlayerUtils.EarnCurrency (items [j].diamonds, Currency.Hard, true);
+					PlayerUtils.EarnCurrency (items [j].diamonds, Currency.Hard, true);
 					AnalyticsUtils.SendEconEarnEvent ("iap", 0, Currency.Hard, items [j].diamonds);
 					AnalyticsUtils.SendStoreFunnelEvent ("success", "store_menu", items [j].id);
 
@@ -187,8 +187,8 @@ public class StoreMenu : Menu
 	private void BuyItem(StoreItem item){
 		Debug.Log ("buyitem");
 
-		if (BrataRen.ALDATIA.PlayerUtils.SpendCurency (item.price, Currency.Hard)) {
-			BrataRen.ALDATIA.PlayerUtils.EarnCurrency (item.gold, Currency.Soft, true);
+		if (PlayerUtils.SpendCurrency (item.price, Currency.Hard)) {
+			PlayerUtils.EarnCurrency (item.gold, Currency.Soft, true);
 
 			AnalyticsUtils.SendEconEarnEvent ("convert", 0, Currency.Soft, item.gold);
 			AnalyticsUtils.SendEconSpendEvent ("convert", "diamond", 0, Currency.Hard, item.price);

@@ -177,7 +177,7 @@ namespace BrataRen.ALDATIA
             .Add(pools.game.CreateSystem(new UnitSystem()))
             .Add(pools.game.CreateSystem(new BallsTurnedSystem()))
 
-            // Collison
+            // Collision
             .Add(pools.game.CreateSystem(new AttackCheckSystem()))
             .Add(pools.game.CreateSystem(new ForceSystem()))
             .Add(pools.game.CreateSystem(new BringDownBallsSystem()))

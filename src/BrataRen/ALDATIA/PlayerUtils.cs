@@ -74,7 +74,7 @@ namespace BrataRen.ALDATIA
         /// <summary>
         /// Returns false and changes nothing when the player has too little.
         /// </summary>
-        public static bool SpendCurency(int amount, Currency currency)
+        public static bool SpendCurrency(int amount, Currency currency)
         {
             if ((currency == Currency.Soft ? Player.gold : Player.diamonds) < amount)
                 return false;
