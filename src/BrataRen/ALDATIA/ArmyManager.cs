@@ -31,7 +31,7 @@ namespace BrataRen.ALDATIA
         void OnBuy(string unitId)
         {
             // The guard is shared, so a buy within 0.1 s of a sell is ignored too.
-            if (lastClick > Time.time - 0.1f) // if click faster than 0.1 sec, ignore
+            if (lastClick > Time.time - Constants.BUTTON_TIMEOUT) // if click faster than 0.1 sec, ignore
             {
                 return;
             }
@@ -41,7 +41,7 @@ namespace BrataRen.ALDATIA
 
         void OnSell(string unitId)
         {
-            if (lastClick > Time.time - 0.1f) // if click faster than 0.1 sec, ignore
+            if (lastClick > Time.time - Constants.BUTTON_TIMEOUT) // if click faster than 0.1 sec, ignore
             {
                 return;
             }
@@ -51,7 +51,7 @@ namespace BrataRen.ALDATIA
 
         void OnUpgrade(string unitId)
         {
-            if (lastClick > Time.time - 0.1f) // if click faster than 0.1 sec, ignore
+            if (lastClick > Time.time - Constants.BUTTON_TIMEOUT) // if click faster than 0.1 sec, ignore
             {
                 return;
             }

@@ -35,8 +35,8 @@ namespace BrataRen.ALDATIA
 		{
 			int stage = PlayerUtils.GetCurrentStage();
 			int TP = CalcUtils.CalculateTP(stage);
-			int minStage = TP * (TP - 1) * 20 / 2;
-			int maxStage = minStage + TP * 20;
+			int minStage = TP * (TP - 1) * Constants.TP_CONST / 2;
+			int maxStage = minStage + TP * Constants.TP_CONST;
 			if (minStage == 0)
 				minStage = 1;
 

@@ -35,7 +35,7 @@ namespace BrataRen.ALDATIA
 		internal override void OnMenuWillAppear()
 		{
 			_player = GameServices.GetTournamentService().GetPlayerLastWeek();
-			_isInTopList = _player != null && _player.Rank <= 50;
+			_isInTopList = _player != null && _player.Rank <= Constants.TOURNAMENT_TOP_RANK_COUNT;
             
 			_okButton.onClick.AddListener(OnClose);
 

@@ -75,7 +75,7 @@ namespace BrataRen.ALDATIA
         {
             Vector3 position = GameUtils.game.player.commander.position
                                 - counter * pool.gameData.attackDirection * 2.3f;
-            position.z = 13;
+            position.z = Constants.UNIT_Z;
 
             return position;
         }
@@ -102,7 +102,7 @@ namespace BrataRen.ALDATIA
         {
             var unitEntity = pool.CreateEntity()
                 .AddUnit(unit)
-                .AddForce(75f * unit.speed * 1, pool.gameData.attackDirection)
+                .AddForce(Constants.UNIT_START_FORCE * unit.speed, pool.gameData.attackDirection)
                 .AddPosition(position)
                 .AddDamage(unit.damage)
                 .AddScale(new Vector3(1.5f, 1.5f, 2f))
